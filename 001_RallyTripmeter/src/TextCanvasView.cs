@@ -6,7 +6,7 @@ using SkiaSharp.Views.Forms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
-namespace RallyTripmeter
+namespace RallyTripmeter.Views
 {
     /// <summary>
     /// Draws the odometer value right-aligned, sized from a fixed template so the digits keep their

@@ -7,10 +7,6 @@ using Android.Views;
 
 using Xamarin.Forms;
 using RallyTripmeter.Services;
-using FormsGestures;
-using Android.Speech.Tts;
-using Android.Speech;
-using Android.Media;
 using RallyTripmeter.Droid.Services;
 using Android.Provider;
 using Package = Android.Content.PM.Permission;

@@ -11,7 +11,7 @@ namespace RallyTripmeter.Views
         /// <summary>
         /// IsShown defaults to null, so opacity is left alone until it is set.
         /// </summary>
-        public static readonly BindableProperty IsShownProperty = BindableProperty.Create(nameof(IsShown), typeof(bool?), typeof(HiddenLabel), default(bool?), BindingMode.TwoWay, null, IsShownChanged);
+        public static readonly BindableProperty IsShownProperty = BindableProperty.Create(nameof(IsShown), typeof(bool?), typeof(HiddenLabel), default(bool?), BindingMode.OneWay, null, IsShownChanged);
 
         public bool? IsHidden
         {

@@ -1,0 +1,26 @@
+using System;
+using System.Globalization;
+using RallyTripmeter.Utils;
+using RallyTripmeter.ViewModels;
+using Xamarin.Forms;
+
+namespace RallyTripmeter.Converters
+{
+    /// <summary>
+    /// Shows a distance in km in the unit and format of the view model of the view passed as the
+    /// converter parameter.
+    /// </summary>
+    public class OdometerConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var viewModel = (AbstractViewModel) ((BindableObject) parameter).BindingContext;
+            return ((double) value).ToUnits(viewModel.UnitType).Format(viewModel.OdometerFormat);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

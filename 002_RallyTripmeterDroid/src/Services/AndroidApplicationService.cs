@@ -1,0 +1,26 @@
+using Android.App;
+using Android.Content;
+using RallyTripmeter.Services;
+
+namespace RallyTripmeter.Droid.Services
+{
+    public class AndroidApplicationService : IApplicationService
+    {
+        private readonly Activity _activity;
+
+        public AndroidApplicationService(Activity activity)
+        {
+            _activity = activity;
+        }
+
+        public void CloseApplication()
+        {
+            _activity.FinishAffinity();
+        }
+
+        public void GotToDeviceSettings()
+        {
+            _activity.StartActivity(new Intent(Android.Provider.Settings.ActionLocationSourceSettings));
+        }
+    }
+}
