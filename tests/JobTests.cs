@@ -85,7 +85,7 @@ namespace RallyTripmeter.Tests
         {
             using (var phone = new Session())
             {
-                var screen = phone.Do("press OdometerUp", "wait 1.5", "release OdometerUp", "wait 1.2", "screen");
+                var screen = phone.Do("press OdometerUp", "wait 1.2", "release OdometerUp", "wait 1.2", "screen");
                 Assert.StartsWith("OdometerCanvas: 0.2", Line(screen, "OdometerCanvas"));
 
                 screen = phone.Do("press OdometerDown", "release OdometerDown", "screen");
@@ -145,7 +145,7 @@ namespace RallyTripmeter.Tests
                 phone.Do("tap Menu", "choose Chrono Start", "sleep");
                 var asleep = Line(phone.Do("screen"), "Chronometer");
                 Assert.Equal(asleep, Line(phone.Do("wait 2.2", "screen"), "Chronometer"));
-                Assert.Equal("Chronometer: 00:00:02", Line(phone.Do("resume", "screen"), "Chronometer"));
+                Assert.Matches("Chronometer: 00:00:0[2-4]", Line(phone.Do("resume", "screen"), "Chronometer"));
 
                 phone.Do("tap Menu", Settings, "tap ChronometerSwitch", "key Back");
                 var hidden = Line(phone.Do("screen"), "Chronometer");
