@@ -161,6 +161,8 @@ namespace RallyTripmeter.Tests
             {
                 Assert.Contains("[Trip Reset][Chrono Start][Chrono Reset][Settings][Help][Exit][Cancel]", phone.Do("tap Menu"));
                 Assert.Contains("[Trip Reset][Chrono Stop][Settings]", phone.Do("choose Chrono Start", "tap Menu"));
+                phone.Restart();
+                Assert.Contains("[Trip Reset][Chrono Stop][Settings]", phone.Do("tap Menu"));
                 Assert.Contains("== Help ==", phone.Do("choose Help", "screen"));
 
                 phone.Do("key Back", "tap Menu", Settings, "tap Tap to reset", "tap ChronometerSwitch", "key Back");

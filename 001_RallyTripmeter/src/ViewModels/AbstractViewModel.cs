@@ -273,6 +273,7 @@ namespace RallyTripmeter.ViewModels
 
                 // Called last so that the handler is already attached when the first tick fires.
                 ChronometerService.Resume();
+                IsTimerStarted = ChronometerService.IsRunning;
             });
         }
 
