@@ -257,7 +257,7 @@ namespace Device
 
             var elements = Elements(page.Content()).ToList();
             var element = elements.FirstOrDefault(e => e.StyleId == name) ??
-                          elements.FirstOrDefault(e => e is VisualElement visual && Describe(visual)?.Contains(name) == true);
+                          elements.FirstOrDefault(e => (e as Button)?.Text == name || (e as RadioButton)?.Content as string == name);
             switch (element)
             {
                 case Button button:
