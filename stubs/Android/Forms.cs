@@ -168,7 +168,12 @@ namespace Xamarin.Forms.Platform.Android
 
             var page = application.MainPage;
             Enable(page);
-            page.DescendantAdded += (sender, args) => Enable(args.Element);
+            // Xamarin.Forms names every element of an added subtree, one by one.
+            page.DescendantAdded += (sender, args) =>
+            {
+                if (args.Element is VisualElement visual)
+                    visual.IsPlatformEnabled = true;
+            };
             if (page is NavigationPage navigation)
             {
                 navigation.Pushed += (sender, args) =>

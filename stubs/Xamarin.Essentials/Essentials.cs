@@ -34,6 +34,8 @@ namespace Xamarin.Essentials
     public static class Preferences
     {
         private static readonly object _lock = new object();
+        private static string _loadedPath;
+        private static XElement _map;
 
         private static string FilePath => Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create),
@@ -76,7 +78,17 @@ namespace Xamarin.Essentials
             }
         }
 
-        private static XElement Load() => File.Exists(FilePath) ? XElement.Load(FilePath) : new XElement("map");
+        /// <summary>Read once for each file; the file follows every Set.</summary>
+        private static XElement Load()
+        {
+            var path = FilePath;
+            if (path != _loadedPath)
+            {
+                _map = File.Exists(path) ? XElement.Load(path) : new XElement("map");
+                _loadedPath = path;
+            }
+            return _map;
+        }
     }
 
     public enum DisplayOrientation
