@@ -125,6 +125,12 @@ namespace RallyTripmeter.Tests
                 Assert.StartsWith("OdometerCanvas: 0.1", Line(screen, "OdometerCanvas"));
                 screen = phone.Do("press OdometerReset", "wait 3.5", "release OdometerReset", "screen");
                 Assert.StartsWith("OdometerCanvas: 0.0", Line(screen, "OdometerCanvas"));
+
+                // Held on past the countdown, the odometer draws the trip again as soon as it is reset.
+                var held = Path.Combine(Path.GetTempPath(), "held.png");
+                var released = Path.Combine(Path.GetTempPath(), "released.png");
+                phone.Do("press OdometerReset", "wait 3.5", "key VolumeUp", "shot " + held, "release OdometerReset", "shot " + released);
+                Assert.Equal(File.ReadAllBytes(released), File.ReadAllBytes(held));
             }
         }
 

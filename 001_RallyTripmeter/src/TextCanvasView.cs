@@ -233,6 +233,7 @@ namespace RallyTripmeter.Views
             {
                 odometerView._timer.Elapsed -= _timer;
                 odometerView._timer.Stop();
+                odometerView._timer.Dispose();
                 odometerView._resetIndex = 0;
                 odometerView.InvalidateSurface();
             }
@@ -241,7 +242,7 @@ namespace RallyTripmeter.Views
             {
                 // Elapsed runs on a pool thread, so the state that painting reads is set on the
                 // main thread.
-                if (!odometerView.IsResetting || odometerView._resetIndex > odometerView.NumberOfCharacters)
+                if (!odometerView.IsResetting || odometerView._resetIndex >= odometerView.NumberOfCharacters)
                 {
                     MainThread.BeginInvokeOnMainThread(() =>
                                                        {

@@ -221,6 +221,7 @@ namespace RallyTripmeter.ViewModels
         private void ResetOdometerTimeHandler(object sender, EventArgs args)
         {
             UpdateOdometer(0);
+            IsTripResetting = false;
         }
 
         /// <summary>
