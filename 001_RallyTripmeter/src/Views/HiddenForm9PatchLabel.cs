@@ -28,15 +28,15 @@ namespace RallyTripmeter.Views
 
         private static void IsShownChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            // A null value fails this cast, so only true or false may be bound here.
-            var isShown = (bool)newValue;
+            // A null value leaves the colour as it is.
+            if (!(newValue is bool isShown)) return;
             ((Forms9Patch.Label) bindable).TextColor = (isShown == true ? Color.White : Color.Black);
         }
 
         private static void IsHiddenChanged(BindableObject bindable, object oldValue, object newValue)
         {
             // Setting both IsHidden and IsShown lets the last one set decide the colour.
-            var isHidden = (bool)newValue;
+            if (!(newValue is bool isHidden)) return;
             ((Forms9Patch.Label) bindable).TextColor = (isHidden == true ? Color.Black : Color.White);
         }
     }

@@ -27,15 +27,15 @@ namespace RallyTripmeter.Views
 
         private static void IsShownChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            // A null value fails this cast, so only true or false may be bound.
-            var isShown = (bool)newValue;
+            // A null value leaves the opacity as it is.
+            if (!(newValue is bool isShown)) return;
             ((View) bindable).Opacity = (isShown == true ? 1 : 0);
         }
 
         private static void IsHiddenChanged(BindableObject bindable, object oldValue, object newValue)
         {
             // IsHidden and IsShown both write Opacity, so whichever changed last wins.
-            var isHidden = (bool)newValue;
+            if (!(newValue is bool isHidden)) return;
             ((View) bindable).Opacity = (isHidden == true ? 0 : 1);
         }
     }
