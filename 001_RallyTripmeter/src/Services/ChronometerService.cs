@@ -94,6 +94,9 @@ namespace RallyTripmeter.Services
         /// </summary>
         public void Stop(bool sleep = false)
         {
+            // Counts the time since the last tick before the stopwatch stops.
+            TimerTickHandler(this, null);
+
             // IF sleep mode and chrono is running, IsRunning must be still true for resume
             // ELSE IsRunning false
             IsRunning = sleep && Preferences.Get("pref_chronometer_is_running", default(bool));
