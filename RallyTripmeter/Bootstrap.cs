@@ -12,18 +12,16 @@ namespace RallyTripmeter
         /// Initialize services
         /// </summary>
         /// <param name="gpsService"></param>
-        /// <param name="closeApplicationService"></param>
+        /// <param name="applicationService"></param>
         /// <param name="volumeService"></param>
         /// <param name="orientationService"></param>
         /// <param name="logger"></param>
-        public static void Begin(Func<IGpsService> gpsService, Func<IApplicationService> closeApplicationService, Func<IVolumeService> volumeService,
+        public static void Begin(Func<IGpsService> gpsService, Func<IApplicationService> applicationService, Func<IVolumeService> volumeService,
             Func<IOrientationService> orientationService, Func<IDeviceLoggerService> logger)
         {
             // Registers a delegate for a service that has been already initialized in platform project
             ServiceContainer.Register<IGpsService>(gpsService);
-            // The application service is registered under IApplicationService even though the
-            // parameter is named for closing the app.
-            ServiceContainer.Register<IApplicationService>(closeApplicationService);
+            ServiceContainer.Register<IApplicationService>(applicationService);
             ServiceContainer.Register<IVolumeService>(volumeService);
             ServiceContainer.Register<IOrientationService>(orientationService);
             // Each delegate is stored rather than invoked, so the platform object it returns must

@@ -9,7 +9,6 @@ using Xamarin.Forms;
 using RallyTripmeter.Services;
 using RallyTripmeter.Droid.Services;
 using Android.Provider;
-using Package = Android.Content.PM.Permission;
 
 namespace RallyTripmeter.Droid
 {
@@ -90,7 +89,7 @@ namespace RallyTripmeter.Droid
             return base.OnKeyUp(keyCode, e);
         }
 
-        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Package[] grantResults)
+        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
         {
             // Xamarin.Essentials only completes its permission requests when it is handed these
             // results.

@@ -6,6 +6,6 @@ namespace RallyTripmeter.Services
     public interface IApplicationService
     {
         void CloseApplication();
-        void GotToDeviceSettings();
+        void GoToDeviceSettings();
     }
 }

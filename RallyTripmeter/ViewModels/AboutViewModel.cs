@@ -7,7 +7,7 @@ using Xamarin.Forms;
 namespace RallyTripmeter.ViewModels
 {
     /// <summary>
-    /// View model for the <see cref="AboutPage"/>.
+    /// View model for the <see cref="Pages.About"/>.
     /// </summary>
     public class AboutViewModel : BaseViewModel
     {

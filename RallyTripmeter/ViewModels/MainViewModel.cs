@@ -118,7 +118,7 @@ namespace RallyTripmeter.ViewModels
             {
                 if (await UserDialogs.Instance.ConfirmAsync("Rally Tripmeter could not get your GPS location. Please make sure that you have access to your GPS provider on this device and Rally Tripmeter has permission to access your location (check the settings option, below)", "No GPS access", "Settings"))
                 {
-                    _appService.GotToDeviceSettings();
+                    _appService.GoToDeviceSettings();
                 }
             }
         }

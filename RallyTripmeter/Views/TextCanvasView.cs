@@ -75,12 +75,12 @@ namespace RallyTripmeter.Views
         private OdometerFormat OdometerFormat => (OdometerFormat) Preferences.Get("pref_odometer_format",
                                                                      default (int));
 
-        private string DefaultText => OdometerFormat == OdometerFormat.Miles ? "888.8" : "888.88";
+        private string DefaultText => OdometerFormat == OdometerFormat.OneDecimal ? "888.8" : "888.88";
 
         /// <summary>
         /// The slot count includes the decimal point, matching the length of DefaultText.
         /// </summary>
-        private int NumberOfCharacters => OdometerFormat == OdometerFormat.Miles ? 5 : 6;
+        private int NumberOfCharacters => OdometerFormat == OdometerFormat.OneDecimal ? 5 : 6;
 
         protected override void OnPaintSurface(SKPaintSurfaceEventArgs args)
         {
@@ -210,7 +210,7 @@ namespace RallyTripmeter.Views
             odometerView._resetIndex = 0;
             //Pad with zeros
             var text = odometerView.Text;
-            // Stores the number of leading zeros, e.g. "12.3" in miles gives 1 and "012.3".
+            // Stores the number of leading zeros, e.g. "12.3" with one decimal gives 1 and "012.3".
             var padding = odometerView._resetLeadingZeros = odometerView.NumberOfCharacters - text.Length;
             var builder = new System.Text.StringBuilder(text);
             while (--padding >= 0)
@@ -218,27 +218,27 @@ namespace RallyTripmeter.Views
 
             if (resetting)
             {
-                // Spreads the ticks over about 3 seconds: 750 ms for miles, 600 ms for kilometres.
+                // Spreads the ticks over about 3 seconds: 750 ms with one decimal, 600 ms with two.
                 odometerView._timer = new Timer(3000d / (odometerView.NumberOfCharacters - 1))
                 {
                     AutoReset = true
                 };
                 // The handler captures this call's builder, so each reset zeroes its own padded
                 // copy.
-                odometerView._timer.Elapsed += _timer;
+                odometerView._timer.Elapsed += OnResetTimerElapsed;
 
                 odometerView._timer.Start();
             }
             else //Clear
             {
-                odometerView._timer.Elapsed -= _timer;
+                odometerView._timer.Elapsed -= OnResetTimerElapsed;
                 odometerView._timer.Stop();
                 odometerView._timer.Dispose();
                 odometerView._resetIndex = 0;
                 odometerView.InvalidateSurface();
             }
 
-            void _timer(object sender, ElapsedEventArgs args)
+            void OnResetTimerElapsed(object sender, ElapsedEventArgs args)
             {
                 // Elapsed runs on a pool thread, so the state that painting reads is set on the
                 // main thread.
@@ -249,7 +249,7 @@ namespace RallyTripmeter.Views
                                                            odometerView._resetIndex = 0;
                                                            odometerView.InvalidateSurface();
                                                        });
-                    odometerView._timer.Elapsed -= _timer;
+                    odometerView._timer.Elapsed -= OnResetTimerElapsed;
                     odometerView._timer.Stop();
                     return;
                 }

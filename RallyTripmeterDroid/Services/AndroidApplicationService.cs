@@ -18,7 +18,7 @@ namespace RallyTripmeter.Droid.Services
             _activity.FinishAffinity();
         }
 
-        public void GotToDeviceSettings()
+        public void GoToDeviceSettings()
         {
             _activity.StartActivity(new Intent(Android.Provider.Settings.ActionLocationSourceSettings));
         }
