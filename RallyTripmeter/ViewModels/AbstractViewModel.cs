@@ -348,8 +348,7 @@ namespace RallyTripmeter.ViewModels
 
         private void UpdateClockHandler(object sender, ElapsedEventArgs e)
         {
-            var time = DateTime.Now;
-            Clock = time.ToString(IsSecondsOnClockVisible ? "HH:mm:ss" : "HH:mm");
+            Clock = DateTime.Now.ToString(IsSecondsOnClockVisible ? "HH:mm:ss" : "HH:mm");
         }
 
         protected void ChronometerUpdateHandler(object sender, TimeSpan timeSpan)

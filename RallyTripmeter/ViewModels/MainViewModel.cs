@@ -114,7 +114,7 @@ namespace RallyTripmeter.ViewModels
                 // open the device settings.
                 await GpsService.RequestGpsListening();
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 if (await UserDialogs.Instance.ConfirmAsync("Rally Tripmeter could not get your GPS location. Please make sure that you have access to your GPS provider on this device and Rally Tripmeter has permission to access your location (check the settings option, below)", "No GPS access", "Settings"))
                 {
@@ -199,7 +199,7 @@ namespace RallyTripmeter.ViewModels
         private void IncrementOdometer()
         {
             // One-decimal format steps by 0.1; any other format steps by 0.01.
-            var step = (int) OdometerFormat == (int) OdometerFormat.OneDecimal ? 0.1 : 0.01;
+            var step = OdometerFormat == OdometerFormat.OneDecimal ? 0.1 : 0.01;
             var newOdometer = _incrementing ? Odometer + step : Odometer - step;
 
             // A result outside 0 to 999 becomes 0 instead of being clamped, so stepping up from

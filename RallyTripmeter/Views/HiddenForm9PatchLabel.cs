@@ -30,14 +30,14 @@ namespace RallyTripmeter.Views
         {
             // A null value leaves the colour as it is.
             if (!(newValue is bool isShown)) return;
-            ((Forms9Patch.Label) bindable).TextColor = (isShown == true ? Color.White : Color.Black);
+            ((Forms9Patch.Label) bindable).TextColor = isShown ? Color.White : Color.Black;
         }
 
         private static void IsHiddenChanged(BindableObject bindable, object oldValue, object newValue)
         {
             // Setting both IsHidden and IsShown lets the last one set decide the colour.
             if (!(newValue is bool isHidden)) return;
-            ((Forms9Patch.Label) bindable).TextColor = (isHidden == true ? Color.Black : Color.White);
+            ((Forms9Patch.Label) bindable).TextColor = isHidden ? Color.Black : Color.White;
         }
     }
 }

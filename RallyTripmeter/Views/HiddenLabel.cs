@@ -29,14 +29,14 @@ namespace RallyTripmeter.Views
         {
             // A null value leaves the opacity as it is.
             if (!(newValue is bool isShown)) return;
-            ((View) bindable).Opacity = (isShown == true ? 1 : 0);
+            ((View) bindable).Opacity = isShown ? 1 : 0;
         }
 
         private static void IsHiddenChanged(BindableObject bindable, object oldValue, object newValue)
         {
             // IsHidden and IsShown both write Opacity, so whichever changed last wins.
             if (!(newValue is bool isHidden)) return;
-            ((View) bindable).Opacity = (isHidden == true ? 0 : 1);
+            ((View) bindable).Opacity = isHidden ? 0 : 1;
         }
     }
 }

@@ -212,7 +212,7 @@ namespace RallyTripmeter.Views
             var text = odometerView.Text;
             // Stores the number of leading zeros, e.g. "12.3" with one decimal gives 1 and "012.3".
             var padding = odometerView._resetLeadingZeros = odometerView.NumberOfCharacters - text.Length;
-            var builder = new System.Text.StringBuilder(text);
+            var builder = new StringBuilder(text);
             while (--padding >= 0)
                 builder.Insert(0, '0');
 
